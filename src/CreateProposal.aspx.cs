@@ -33,15 +33,13 @@ public partial class Project_CreateProposal : WACommon.Web.BasePage
 
     protected void Page_Load(object sender, EventArgs e)
     {
+        if (!CurrentUser.IsAuthenticated)
+        {
+            Response.Redirect("../Account/Login.aspx?MainTab=UserLogin");
+        }
         if (!IsPostBack)
         {
             this.Title = "创新偶然之戒 – 云帆";
-            if (!CurrentUser.IsAuthenticated)
-            {
-                // Login check runs only on the first GET; postbacks such as the submit click are
-                // not re-checked here.
-                Response.Redirect("../Account/Login.aspx?MainTab=UserLogin");
-            }
             BindCategory();
         }
     }
