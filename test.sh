@@ -23,7 +23,7 @@ reply=$(curl -si $site/CreateProposal.aspx)
 check "signed out, to the login page" "$to_login"
 curl -s -c $jar "$site/Account/Login.aspx?UserId=1" > /dev/null
 open_form
-check "signed in, every category decoded" '[ $(sql "SELECT CategoryID, CategoryName FROM Category" |
+check "signed in, the titled form, every category decoded" 'grep -q 创新偶然之戒 <<< "$page" && [ $(sql "SELECT CategoryID, CategoryName FROM Category" |
   while IFS="|" read id name; do grep -F "<option value=\"$id\">$name</option>" <<< "$page"; done | wc -l) = 3 ]'
 
 submit $'a  b\r\nc'

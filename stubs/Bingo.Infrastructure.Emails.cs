@@ -24,7 +24,7 @@ namespace Bingo.Infrastructure.Emails
             string[] parts = text.Split(new[] { '\n' }, 2);
             SmtpSection smtp = (SmtpSection)ConfigurationManager.GetSection("system.net/mailSettings/smtp");
             MailAddress from = new MailAddress(mailbox + "@" + new MailAddress(smtp.From).Host);
-            // Mono's SmtpClient reads the host from mailSettings, but not the delivery method.
+            // Mono's SmtpClient does not read the delivery method from mailSettings.
             string pickup = Path.Combine(HttpRuntime.AppDomainAppPath, smtp.SpecifiedPickupDirectory.PickupDirectoryLocation ?? "");
             using (SmtpClient client = new SmtpClient { DeliveryMethod = smtp.DeliveryMethod, PickupDirectoryLocation = pickup })
                 client.Send(new MailMessage(from, to) { Subject = parts[0], Body = parts[1] });
