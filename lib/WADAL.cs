@@ -62,7 +62,7 @@ namespace QuasaLia.WADAL.Projects
         {
             return Convert.ToInt32(SqlHelper.Query("INSERT INTO ProjectProposal (CategoryID, CategoryDesc, CreatedTime, Description, Goal, RelatedInformation, RewardInfo, Status, UserID)"
                 + " VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p7, @p8); SELECT last_insert_rowid()",
-                m.CatetoryID, m.CategoryDesc, m.CreatedTime, m.Description, m.Goal, m.RelatedInformation, m.RewardInfo, m.Status, m.UserID).Rows[0][0]);
+                m.CategoryID, m.CategoryDesc, m.CreatedTime, m.Description, m.Goal, m.RelatedInformation, m.RewardInfo, m.Status, m.UserID).Rows[0][0]);
         }
 
         public WAModel.Projects.ProjectProposal GetModel(int proposalId)

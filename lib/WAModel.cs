@@ -13,7 +13,7 @@ namespace QuasaLia.WAModel.Projects
 {
     public class ProjectProposal
     {
-        public int CatetoryID { get; set; }
+        public int CategoryID { get; set; }
         public string CategoryDesc { get; set; }
         public DateTime CreatedTime { get; set; }
         public string Description { get; set; }

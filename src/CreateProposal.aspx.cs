@@ -70,7 +70,7 @@ public partial class Project_CreateProposal : WACommon.Web.BasePage
             // be rolled back.
             using (TransactionScope tx = new TransactionScope())
             {
-                proposal.CatetoryID = int.Parse(ddlCategory.SelectedValue);
+                proposal.CategoryID = int.Parse(ddlCategory.SelectedValue);
                 proposal.CategoryDesc = ddlCategory.SelectedItem.Text.Trim();
                 proposal.CreatedTime = DateTime.Now;
                 proposal.Description = txtDescription.Text.Trim();
@@ -108,7 +108,7 @@ public partial class Project_CreateProposal : WACommon.Web.BasePage
             // The redirect runs only after the scope is disposed, and passing false skips
             // Response.End, so no ThreadAbortException reaches the catch below and gets logged as
             // a failed proposal.
-            Response.Redirect("../Discover/FCategory.aspx?MainTab=Share&CategoryID="+proposal.CatetoryID, false);
+            Response.Redirect("../Discover/FCategory.aspx?MainTab=Share&CategoryID="+proposal.CategoryID, false);
         }
         catch (Exception ex)
         {
