@@ -11,19 +11,16 @@ namespace ASP
     }
 }
 
-namespace WACommon.Web
+namespace QuasaLia.WACommon.Web
 {
     public class BasePage : System.Web.UI.Page
     {
-        public QuasaLia.WACommon.Web.WebUser CurrentUser
+        public WebUser CurrentUser
         {
-            get { return new QuasaLia.WACommon.Web.WebUser(Context.User.Identity); }
+            get { return new WebUser(Context.User.Identity); }
         }
     }
-}
 
-namespace QuasaLia.WACommon.Web
-{
     /// <summary>The member signed in through Forms authentication by UserId.</summary>
     public class WebUser
     {

@@ -23,7 +23,7 @@ using System.Text;
 using System.Collections.Generic;
 using QuasaLia.WACommon.Log;
 
-public partial class Project_CreateProposal : WACommon.Web.BasePage
+public partial class Project_CreateProposal : BasePage
 {
     QuasaLia.WADAL.Common.Category categoryDAL = new QuasaLia.WADAL.Common.Category();
     QuasaLia.WADAL.Projects.ProjectProposal proposalDAL = new QuasaLia.WADAL.Projects.ProjectProposal();
