@@ -80,19 +80,19 @@ public partial class Project_CreateProposal : BasePage
                 proposal.Status = ProposalStatus.Submitted.ToString();
                 proposal.UserID = CurrentUser.UserId;
 
-                var i = proposalDAL.Add(proposal);
+                var proposalId = proposalDAL.Add(proposal);
 
                 QuasaLia.WAModel.Users.Message message = new QuasaLia.WAModel.Users.Message();
                 
                 // Reads the proposal back through its new ID inside the same transaction, so the
                 // summary shows the values as stored rather than the raw form input.
-                message.Content = GetProposalApplicationMessageContent(i);
+                message.Content = GetProposalApplicationMessageContent(proposalId);
                 message.CreatedBy = CurrentUser.DisplayName;
                 message.CreatedTime = DateTime.Now;
                 message.From = CurrentUser.UserId;
                 message.MsgCategory = MessageCategory.System.ToString();
                 message.ProjectId = null;
-                message.ProposalId = i;
+                message.ProposalId = proposalId;
                 message.Status = MessageStatus.UnRead.ToString();
                 // The recipient is resolved from the selected category, so each category's editor
                 // only sees proposals filed under it.
@@ -101,7 +101,7 @@ public partial class Project_CreateProposal : BasePage
                 messageDAL.Add(message);
                 // Send failures are caught and logged inside SendMessageEmail, so a mail error
                 // never aborts the transaction or blocks the redirect.
-                SendMessageEmail(i);
+                SendMessageEmail(proposalId);
 
                 tx.Complete();
             }
