@@ -126,10 +126,10 @@ public partial class Project_CreateProposal : BasePage
     {
         // Sender mailbox is "no-reply", so members are not expected to answer this message.
         var builder = MailServer.Instance.CreateBingoEmail("no-reply");
-        var member = new QuasaLia.WADAL.Users.User();
+        var userDAL = new QuasaLia.WADAL.Users.User();
         if (CurrentUser != null)
         {
-            var user = member.GetModel(CurrentUser.UserId);
+            var user = userDAL.GetModel(CurrentUser.UserId);
             if (user != null)
             {
                 var model = new Dictionary<string, string>();
